@@ -113,6 +113,8 @@ public class AdManagerScript : MonoBehaviour {
 			Chartboost.didFailToLoadInterstitial += failedInterstitial;
 			Chartboost.didCloseInterstitial += closedInterstitial;
 			Chartboost.didDismissInterstitial += closedInterstitial;
+			Chartboost.didDisplayInterstitial += showingInterstitial;
+			Chartboost.didFailToLoadMoreApps += failedMoreApps;
 		}
 		
 		if(!admobStarted) {
