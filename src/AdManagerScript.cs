@@ -251,6 +251,11 @@ public class AdManagerScript : MonoBehaviour {
 
 	void OnDisable() {
 		initialized = false;
+		Chartboost.didFailToLoadInterstitial -= failedInterstitial;
+		Chartboost.didCloseInterstitial -= closedInterstitial;
+		Chartboost.didDismissInterstitial -= closedInterstitial;
+		Chartboost.didDisplayInterstitial -= showingInterstitial;
+		Chartboost.didFailToLoadMoreApps -= failedMoreApps;
 		
 		bannerView.AdLoaded -= HandleAdLoaded;
 		
