@@ -175,15 +175,15 @@ public class LaneTests
     public void DeadRatAndSlidingOpponentsCostNoLife(string state)
     {
         Spawn(state == "def_run_slide" ? state : "def_run");
-        RunUntil(() => X < -2.4f);
+        RunUntil(() => X < -2f);
+        Transform opponent = Opponent;
+        int lives = LivesScript.lives;
         if (state == "def_die")
         { lane.KillNextPlayer(); }
         else
-        { Opponent.GetChild(0).GetComponent<Animator>().Play(state); }
-        Transform opponent = Opponent;
-        int lives = LivesScript.lives;
-        Run(0.25f);
-        Assert.True(opponent.position.x < -2.5f);
+        { opponent.GetChild(0).GetComponent<Animator>().Play(state); }
+        RunUntil(() => opponent.position.x < -2.5f);
+        Assert.Same(opponent, Opponent);
         Assert.Equal(lives, LivesScript.lives);
     }
 
@@ -229,6 +229,12 @@ public class LaneTests
         Assert.False(lane.IsBiteSafe());
         RunUntil(() => X < 1.95f);
         Assert.True(lane.IsBiteSafe());
+        RunUntil(() => X < -0.55f);
+        Assert.True(lane.IsBiteSafe());
+        RunUntil(() => X < -0.8f);
+        Assert.False(lane.IsBiteSafe());
+        Spawn("def_run");
+        RunUntil(() => X < 1.95f);
         lane.KillNextPlayer();
         Assert.False(lane.IsBiteSafe());
     }
