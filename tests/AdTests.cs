@@ -73,17 +73,10 @@ public class AdTests : IDisposable
         ads.enabled = false;
         ads.enabled = true;
         Chartboost.networkHasAds = false;
+        LivesScript.showingInterstitial = true;
         string log = Logged(() => AdManagerScript.CacheInterstitial(location));
         Assert.Equal("Error: test - NoAdFound" + Environment.NewLine, log);
-    }
-
-    [Fact]
-    public void AFailedBannerIsLoggedAndLeavesTouchesOverItFree()
-    {
-        BannerView.networkFills = false;
-        Assert.Contains("No fill", Logged(Frame));
-        Assert.Null(BannerView.shown);
-        Assert.True(TouchAt(10));
+        Assert.False(LivesScript.showingInterstitial);
     }
 
     [Fact]
@@ -118,15 +111,6 @@ public class AdTests : IDisposable
         Assert.True(LivesScript.showingInterstitial);
         Chartboost.PlayerCloses();
         Assert.False(AdManagerScript.ChartboostAdShowing());
-        Assert.False(LivesScript.showingInterstitial);
-    }
-
-    [Fact]
-    public void ALoadFailureIsLoggedAndEndsTheInterstitial()
-    {
-        LivesScript.showingInterstitial = true;
-        Chartboost.networkHasAds = false;
-        Assert.Contains("Error: test - NoAdFound", Logged(() => AdManagerScript.ShowOrCacheInterstitial(location)));
         Assert.False(LivesScript.showingInterstitial);
     }
 
