@@ -24,7 +24,6 @@ namespace UnityEngine
         static GameObject Clone(GameObject source)
         {
             var clone = new GameObject();
-            clone.transform.localPosition = source.transform.localPosition;
             foreach (Component component in source.components.Skip(1))
             { clone.Add(component.CopyTo(clone)); }
             for (int i = 0; i < source.transform.childCount; i++)
