@@ -258,6 +258,7 @@ public class AdManagerScript : MonoBehaviour {
 		Chartboost.didFailToLoadMoreApps -= failedMoreApps;
 		
 		bannerView.AdLoaded -= HandleAdLoaded;
+		bannerView.AdFailedToLoad -= HandleAdFailed;
 		
 		bannerView.Destroy();
 		bannerView = null;
