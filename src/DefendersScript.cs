@@ -4,7 +4,7 @@ public class DefendersScript : MonoBehaviour
 {
     public Transform player; //assume parent
     public Transform defenderPrefab;
-    public float stopPosition; //about -2.5 when player death zone is at -3
+    public float stopPosition; //about 2.5 when player death zone is at -3
     //variables for current lane
     //this can be made into a list if you want to stack 2 attackers per lane
     public GameObject nextPlayerObject;
@@ -48,7 +48,7 @@ public class DefendersScript : MonoBehaviour
                     if (nextPlayerAlive)
                     {
                         // nextPlayer is the local x from spawn, so this is the opponent's world x.
-                        // With stopPosition -2.5, 5 + (-7.6) = -2.6 pushes the lane back 0.1, so
+                        // With stopPosition 2.5, 5 + (-2.6) = 2.4 pushes the lane back 0.1, so
                         // the opponent stops exactly at stopPosition.
                         if (nextPlayer + this.transform.position.x < stopPosition)
                         {
@@ -63,7 +63,7 @@ public class DefendersScript : MonoBehaviour
                     //if runner, move
                     if (nextPlayerAlive)
                     {
-                        // With stopPosition -2.5, a sliding runner starts its slide past -6.25 and
+                        // With stopPosition 2.5, a sliding runner starts its slide past 6.25 and
                         // from then on moves 1 unit/s faster.
                         if (nextPlayerObject.transform.position.x < (stopPosition * 2.5))
                         {
@@ -84,8 +84,8 @@ public class DefendersScript : MonoBehaviour
                     }
                     if (!isSliding)
                     {
-                        // With stopPosition -2.5, the referee is distracted only while a
-                        // non-sliding runner is between -1.875 and 0.625.
+                        // With stopPosition 2.5, the referee is distracted only while a
+                        // non-sliding runner is between -0.625 and 1.875.
                         if (nextPlayerObject.transform.position.x < (stopPosition * 0.75f) && nextPlayerObject.transform.position.x > (stopPosition * -0.25f))
                         {
                             //attackers are closed at mouth, referee distracted
@@ -269,8 +269,8 @@ public class DefendersScript : MonoBehaviour
             //check range is different for checking for bugoman
             if (isRunner)
             {
-                // The runner kill range is wider than the bite range: -3.75 to 1.25 with
-                // stopPosition -2.5.
+                // The runner kill range is wider than the bite range: -1.25 to 3.75 with
+                // stopPosition 2.5.
                 if (nextPlayerObject.transform.position.x < (stopPosition * 1.5f))
                 {
                     if (nextPlayerObject.transform.position.x > (-stopPosition * 0.5f))
