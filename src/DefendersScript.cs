@@ -217,7 +217,7 @@ public class DefendersScript : MonoBehaviour
             playerTimer = 6f;
             // Spawn x grows by 6 per opponent while the lane scrolls about 6 per spawn, so each
             // opponent appears near the same world x, about 5 ahead of where the lane started.
-            var defClone = Instantiate(defenderPrefab, new Vector3(this.transform.position.x + 5 + (6 * playerCount), attackOffset, attackZ), Quaternion.identity) as Transform;
+            var defClone = Instantiate(defenderPrefab, new Vector3(this.transform.position.x + 5 + (6 * playerCount), attackOffset, attackZ), Quaternion.identity);
             // Parenting makes the lane scroll carry the opponent; runner moves are added on top.
             defClone.parent = this.transform;
             playerCount++;
